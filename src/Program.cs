@@ -62,7 +62,7 @@ namespace ZallaVik
             }
             // create shortcut via WScript
             string lnk = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "千里马AI设计智能体.lnk");
-            Type t = Type.GetTypeFromProgID("WScript.Shell");
+            Type t = Type.GetType("WScript.Shell") ?? Type.GetTypeFromProgID("WScript.Shell");
             dynamic shell = Activator.CreateInstance(t);
             var sc = shell.CreateShortcut(lnk);
             sc.TargetPath = Path.Combine(dir, "BrilaraDesktop.exe");
