@@ -18,6 +18,7 @@ namespace WScript
 
         public void Save()
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(path)); // as Windows' desktop always exists
             File.WriteAllLines(path, new[] { TargetPath, WorkingDirectory, IconLocation, Description });
         }
     }
