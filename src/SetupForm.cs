@@ -68,6 +68,7 @@ namespace ZallaVik
             bw.DoWork += (s, ev) => { installedDir = ZallaVik.Installer.DoInstall(p => bw.ReportProgress(p)); };
             bw.ProgressChanged += (s, ev) => { bar.Value = ev.ProgressPercentage; };
             bw.RunWorkerCompleted += (s, ev) => {
+                if (ev.Error != null) { status.Text = "安装失败：" + ev.Error.Message; btnInstall.Enabled = true; return; }
                 status.Text = "安装完成 · 桌面快捷方式已创建";
                 btnInstall.Text = "打开千里马";
                 btnInstall.Enabled = true;

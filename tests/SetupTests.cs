@@ -61,6 +61,13 @@ public class SetupTests : IDisposable
         AssertInstalled(Path.Combine(target, "C:\\", AppFolder));
     }
 
+    static void ClickAndWait(Button button)
+    {
+        button.PerformClick();
+        var deadline = DateTime.Now.AddSeconds(30);
+        while (!button.Enabled && DateTime.Now < deadline) Application.DoEvents();
+    }
+
     [Fact]
     public void WindowInstallsThenOpensTheAppAndCloses()
     {
@@ -71,10 +78,15 @@ public class SetupTests : IDisposable
         var controls = form.Controls.Cast<Control>().ToList();
         var button = controls.OfType<Button>().Single();
         var bar = controls.OfType<ProgressBar>().Single();
-        button.PerformClick();
-        var deadline = DateTime.Now.AddSeconds(30);
-        while (!button.Enabled && DateTime.Now < deadline) Application.DoEvents();
 
+        // A file stands where the target folder goes: the failure is shown, and 安装 can be tried again.
+        File.WriteAllText("C:\\", "");
+        ClickAndWait(button);
+        Assert.Contains(controls, c => c.Text.StartsWith("安装失败："));
+        Assert.Equal("安  装", button.Text);
+        File.Delete("C:\\");
+
+        ClickAndWait(button);
         Assert.Equal(100, bar.Value);
         Assert.Contains(controls, c => c.Text == "安装完成 · 桌面快捷方式已创建");
         Assert.Equal("打开千里马", button.Text);
