@@ -39,8 +39,8 @@ namespace ZallaVik
 
         public static string TargetDir()
         {
-            string driveD = Directory.Exists("D:\\") ? "D:\\" : "C:\\";
-            return Path.Combine(driveD, "千里马AI设计智能体");
+            string drive = Directory.Exists("D:\\") ? "D:\\" : "C:\\";
+            return Path.Combine(drive, "千里马AI设计智能体");
         }
 
         public static string DoInstall(Action<int> progress)
