@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Reflection;
-using System.Resources;
 
 namespace ZallaVik
 {
@@ -38,7 +37,7 @@ namespace ZallaVik
             sub.AutoSize = false; sub.BackColor = Color.Transparent;
             this.Controls.Add(sub);
 
-            pathLabel = new Label { Text = "安装位置：" + ZallaVik.Installer.TargetDir(), Left = 32, Top = 158, Width = 440,
+            pathLabel = new Label { Text = "安装位置：" + Installer.TargetDir(), Left = 32, Top = 158, Width = 440,
                 Font = new Font("Microsoft YaHei UI", 9), ForeColor = Color.FromArgb(180, 176, 164) };
             pathLabel.AutoSize = false; pathLabel.BackColor = Color.Transparent;
             this.Controls.Add(pathLabel);
@@ -65,7 +64,7 @@ namespace ZallaVik
             status.Text = "正在安装…";
             var bw = new BackgroundWorker();
             string installedDir = null;
-            bw.DoWork += (s, ev) => { installedDir = ZallaVik.Installer.DoInstall(p => bw.ReportProgress(p)); };
+            bw.DoWork += (s, ev) => { installedDir = Installer.DoInstall(p => bw.ReportProgress(p)); };
             bw.ProgressChanged += (s, ev) => { bar.Value = ev.ProgressPercentage; };
             bw.RunWorkerCompleted += (s, ev) => {
                 if (ev.Error != null) { status.Text = "安装失败：" + ev.Error.Message; btnInstall.Enabled = true; return; }
